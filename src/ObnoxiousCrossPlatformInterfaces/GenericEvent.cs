@@ -1,0 +1,7 @@
+namespace PrivoLia.ObnoxiousCrossPlatformInterfaces
+{
+    /// <summary>
+    /// An event with no arguments.
+    /// </summary>
+    public delegate void GenericEvent();
+}

@@ -1,0 +1,14 @@
+using PrivoLia.ViewModel;
+
+namespace PrivoLia.Pages
+{
+    /// <summary>
+    /// Non-generic base so the XAML root element can name a closed BasePage type.
+    /// </summary>
+    public class CycleEditorXaml : BasePage<CycleEditorViewModel>
+    {
+        public CycleEditorXaml()
+        {
+        }
+    }
+}

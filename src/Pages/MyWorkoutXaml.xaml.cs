@@ -1,0 +1,30 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using PrivoLia.Providers.Workout_Gacha;
+using PrivoLia.Core;
+using PrivoLia.Providers.Settings;
+using Xamarin.Forms;
+
+using PrivoLia.Helpers;
+using PrivoLia.Providers.Settings;
+using PrivoLia.Extras;
+using Xamarin.Forms.Xaml;
+using PrivoLia.ViewModel;
+
+namespace PrivoLia.Pages
+{
+    /// <summary>
+    /// Page with no behaviour of its own; binding to MyWorkoutViewModel comes entirely from
+    /// BasePage.
+    /// </summary>
+    public class MyWorkoutXaml : BasePage<MyWorkoutViewModel>
+    {
+        /// <summary>
+        /// Empty constructor; any setup here would run after BasePage's constructor.
+        /// </summary>
+        public MyWorkoutXaml()
+        {
+
+        } 
+    }
+}
