@@ -31,7 +31,7 @@ namespace PrivoLia.Pages
             var list = new List<PrivoLia.Views.LessShittyListViewItem>();
             // Each template model rides along as Context, so the chosen item maps back to it. With
             // no templates, an empty list is still shown.
-            foreach (GZCL.Core.Model.Template.TemplateModel t in Globals.CycleManager.GetAllTemplates())
+            foreach (WELNOVO.Core.Model.Template.TemplateModel t in Globals.CycleManager.GetAllTemplates())
             {
                 var v = new PrivoLia.Views.LessShittyListViewItem
                 {

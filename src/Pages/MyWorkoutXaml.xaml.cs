@@ -1,13 +1,8 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using PrivoLia.Providers.Workout_Gacha;
-using PrivoLia.Core;
-using PrivoLia.Providers.Settings;
 using Xamarin.Forms;
 
 using PrivoLia.Helpers;
-using PrivoLia.Providers.Settings;
-using PrivoLia.Extras;
 using Xamarin.Forms.Xaml;
 using PrivoLia.ViewModel;
 

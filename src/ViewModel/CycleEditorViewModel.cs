@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 
 using WELNOVO.Core.Model.Cycle;
-using WELNOVO.Core.Program;
 using PrivoLia.Helpers;
 using PrivoLia.Views;
 

@@ -1,10 +1,6 @@
-using WELNOVO.Core.Generic;
-using WELNOVO.Core.Model.Template.Lift;
 using WELNOVO.Core.Model.Template.Tier3;
 using PrivoLia.Helpers;
-using PrivoLia.ViewModels;
 using Xamarin.Forms;
-using PrivoLia.Controls;
 
 namespace PrivoLia.Views
 {

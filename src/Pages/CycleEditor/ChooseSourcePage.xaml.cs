@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WELNOVO.Core.Model.Cycle;
 using WELNOVO.Core.Model.Template;
-using PrivoLia.ViewModel.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PrivoLia.Views;

@@ -1,5 +1,4 @@
 using PrivoLia.Helpers;
-using PrivoLia.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,8 +1,6 @@
-using WELNOVO.Core.Exceptions;
 using WELNOVO.Core.Model.Template;
 using Xamarin.Forms;
 using PrivoLia.ViewModel;
-using WELNOVO.Core.Model.PlannedWorkout;
 using PrivoLia.Helpers;
 using Xamarin.Forms.Xaml;
 
