@@ -95,8 +95,8 @@ namespace PrivoLia.Pages {
 			do {
 				var workoutHistory = cycleHistory.FirstOrDefault(h => h.CycleDay == cycleDay && h.CycleWeek == cycleWeek);
 				if (workoutHistory != null) {
-					// Dictionary.Add throws if two history entries share the same date.
-					historyDict.Add(workoutHistory.Date.Value, new Tuple<int, int>(workoutHistory.CycleDay, workoutHistory.CycleWeek));
+					// Two workouts logged on one date keep the later slot.
+					historyDict[workoutHistory.Date.Value] = new Tuple<int, int>(workoutHistory.CycleDay, workoutHistory.CycleWeek);
 				}
 				else {
 					// Slots with no history get a date derived from the last logged workout. A

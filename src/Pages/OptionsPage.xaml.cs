@@ -52,6 +52,7 @@ namespace PrivoLia.Pages
 			// This compares display text, so the "Pounds" item text and this literal must stay
 			// identical.
 			AppSettings.UsePounds = WeightTypePicker.Items[WeightTypePicker.SelectedIndex] == "Pounds";
+			ViewModel.OnUnitChanged();
 		}
 
 		public async void OnRoundingNumberChanged(object sender, EventArgs e)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using WELNOVO.Core.Model.Cycle;
 using WELNOVO.Core.Model.Template;
-using PrivoLia.ViewModel.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PrivoLia.Views;
@@ -53,9 +52,7 @@ namespace PrivoLia.Pages.CycleEditor
                 // A JSON round trip gives an independent deep copy, so clearing dates and the
                 // completed flag never touches the source cycle.
                 passedModel = JsonConvert.DeserializeObject<CycleModel>(JsonConvert.SerializeObject(cycleModel));
-                // new Guid() is the all-zero Guid, the same as Guid.Empty, so every copy gets the
-                // same Id until something else assigns one.
-                passedModel.Id = new Guid();
+                passedModel.Id = Guid.NewGuid();
                 passedModel.LastDay = null;
                 passedModel.FirstDay = null;
                 passedModel.IsCompleted = false;
