@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using PrivoLia.Pages.CycleEditor;
+using PrivoLia.Pages.TemplateEditor;
 using PrivoLia.Pages.Menu;
 using PrivoLia.Views;
 using Xamarin.Forms;
@@ -42,6 +43,12 @@ namespace PrivoLia.Pages
                     Text = "Data Backup",
                     Detail = "Export a backup of your workout history",
                     TargetPage = typeof(DataBackupPage)
+                },
+                new TargetPageListItem()
+                {
+                    Text = "Template Editor",
+                    Detail = "Create your own Templates to start Cycles of",
+                    TargetPage = typeof(TemplateOverviewPage)
                 }
             };
 
