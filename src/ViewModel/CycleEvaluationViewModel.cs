@@ -46,8 +46,7 @@ namespace PrivoLia.ViewModel
                     foreach (var set in lift.Sets.Where(s => s.IsAMRAP && s.Reps.HasValue))
                         AddSet(lift.TierNumber, lift.Name, new SetSummaryViewModel { Date = date, Weight = set.Weight, Reps = set.Reps.Value, Goal = set.TargetReps, Percent = set.PercentInfo });
 
-                    var logged = lift.Sets.Where(s => s.Reps.HasValue).ToList();
-                    AddVolume(lift.Name, date, logged.Sum(s => s.Weight * s.Reps.Value), logged.Sum(s => s.Reps.Value), logged.Any());
+                    AddVolume(lift.Name, date, lift.Sets.Where(s => s.Reps.HasValue).Select(s => (s.Weight, s.Reps.Value)).ToList());
                 }
 
                 foreach (var lift in workout.Tier3Lifts)
@@ -57,7 +56,7 @@ namespace PrivoLia.ViewModel
                     if (best != null)
                         AddSet(lift.TierNumber, lift.Name, new SetSummaryViewModel { Date = date, Weight = best.Weight ?? 0, Reps = best.Reps.Value, Goal = best.MinReps });
 
-                    AddVolume(lift.Name, date, logged.Sum(s => (s.Weight ?? 0) * s.Reps.Value), logged.Sum(s => s.Reps.Value), logged.Any());
+                    AddVolume(lift.Name, date, logged.Select(s => (s.Weight ?? 0, s.Reps.Value)).ToList());
                 }
             }
         }
@@ -78,9 +77,12 @@ namespace PrivoLia.ViewModel
             lift.Sets.Add(set);
         }
 
-        private void AddVolume(string liftName, DateTime date, double volume, int reps, bool anyLogged)
+        /// <summary>
+        /// One workout's volume of a lift from its logged sets; a lift with none adds nothing.
+        /// </summary>
+        private void AddVolume(string liftName, DateTime date, List<(double Weight, int Reps)> logged)
         {
-            if (!anyLogged)
+            if (!logged.Any())
                 return;
 
             if (!VolumeSummary.ContainsKey(liftName))
@@ -89,8 +91,8 @@ namespace PrivoLia.ViewModel
                 RepVolumeSummary[liftName] = new List<VolumeSummaryViewModel>();
             }
 
-            VolumeSummary[liftName].Add(new VolumeSummaryViewModel { Date = date, TotalVolume = volume });
-            RepVolumeSummary[liftName].Add(new VolumeSummaryViewModel { Date = date, TotalVolume = reps });
+            VolumeSummary[liftName].Add(new VolumeSummaryViewModel { Date = date, TotalVolume = logged.Sum(s => s.Weight * s.Reps) });
+            RepVolumeSummary[liftName].Add(new VolumeSummaryViewModel { Date = date, TotalVolume = logged.Sum(s => s.Reps) });
         }
     }
 
