@@ -85,8 +85,10 @@ namespace PrivoLia.Pages
 
         void BuildUI()
         {
-            // BuildUI runs on every Appearing, so the pair list is reset here to keep name/TM
-            // pairs from an earlier build out of the duplicate matching.
+            // BuildUI runs on every Appearing, so the days of an earlier build are cleared and the
+            // pair list is reset here to keep name/TM pairs from that build out of the duplicate
+            // matching.
+            topStack.Children.Clear();
             _tmPairs = new List<TMPair>();
 
             var cycle = ViewModel.EditingCycle;

@@ -46,7 +46,7 @@ namespace PrivoLia.Pages
 
         /// <summary>
         /// CanSave both hides the button when the page appears and acts as the guard in
-        /// SaveHistory.
+        /// SaveHistory, which shows the button again at its end while a workout is shown.
         /// </summary>
         public bool CanSave { get; set; } = true;
 
@@ -772,9 +772,9 @@ namespace PrivoLia.Pages
                         {
                             set.Weight = val;
 
-                            // Update all subsequent boxes
+                            // Update all subsequent boxes, in the "." format that the parse above reads
                             for (int i = weightBoxes.IndexOf(weightEntry) + 1; i < weightBoxes.Count; i++)
-                                weightBoxes[i].Text = val.ToString();
+                                weightBoxes[i].Text = val.ToString(parseFormat);
 
                             if (set.Reps.HasValue)
                             {
@@ -870,15 +870,16 @@ namespace PrivoLia.Pages
         }
 
         /// <summary>
-        /// The tip shows at most once. The flag is kept in memory and in settings, and both are
-        /// only set after the alert is dismissed.
+        /// The tip shows at most once. The flag in memory is set as the alert shows, so the calls
+        /// of one weight edit that fills several boxes show it once; the one in settings is only
+        /// set after the alert is dismissed.
         /// </summary>
         public async void Tier3Tip()
         {
             if (!_hasUsedTier3History)
             {
-                await DisplayAlert("Pro Tip", "Did you know?\r\n\r\nDouble-tapping on the name of any Max Rep Set lift will pop up its stats from your last workout.", "Thanks Bro!");
                 _hasUsedTier3History = true;
+                await DisplayAlert("Pro Tip", "Did you know?\r\n\r\nDouble-tapping on the name of any Max Rep Set lift will pop up its stats from your last workout.", "Thanks Bro!");
                 AppSettings.HasUsedTier3History = true;
             }
         }
@@ -912,7 +913,8 @@ namespace PrivoLia.Pages
         private async void SaveHistory()
         {
             // CanSave blocks a second save while one is running, including during the 1.5 s
-            // "Saved!" display. If the page appears while it is false, the button is hidden.
+            // "Saved!" display. If the page appears while it is false, the button is hidden until
+            // the save ends.
             if (!CanSave)
                 return;
 
@@ -1006,6 +1008,7 @@ namespace PrivoLia.Pages
             #endregion
 
             CanSave = true;
+            SaveButton.IsVisible = ViewModel.CurrentWorkout != null;
         }
 
         #endregion

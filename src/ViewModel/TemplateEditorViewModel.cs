@@ -119,7 +119,8 @@ namespace PrivoLia.ViewModel
         }
 
         /// <summary>
-        /// After removal, days are renumbered 1..N so a gap such as 1, 3 becomes 1, 2.
+        /// After removal, days are renumbered 1..N so a gap such as 1, 3 becomes 1, 2, and a day
+        /// can be added again.
         /// </summary>
         public void DeleteDay(TemplateDayViewModel day)
         {
@@ -132,6 +133,7 @@ namespace PrivoLia.ViewModel
             {
                 this.Days[i].Day = i + 1;
             }
+            NotifyPropertyChanged("CanAddDay");
         }
 
         /// <summary>
@@ -159,8 +161,11 @@ namespace PrivoLia.ViewModel
                     lifts.Add(lift);
                 }
 
+                day.Lifts = new ObservableCollection<TemplateLiftViewModel>(lifts);
                 days.Add(day);
             }
+
+            this.Days = new ObservableCollection<TemplateDayViewModel>(days);
         }
 
         /// <summary>
@@ -196,9 +201,8 @@ namespace PrivoLia.ViewModel
                             {
                                 for (int j = 0; j < setInfo.SetCount; j++)
                                 {
-                                    // Reads RepCount and MaxRepCount with .Value, so both must be
-                                    // filled in for every rep-range row.
-                                    setList1.Sets.Add(new Tier3SetModel() { MinReps = setInfo.RepCount.Value, MaxReps = setInfo.MaxRepCount.Value });
+                                    // An empty RepCount or MaxRepCount is stored as 0.
+                                    setList1.Sets.Add(new Tier3SetModel() { MinReps = setInfo.RepCount.GetValueOrDefault(), MaxReps = setInfo.MaxRepCount.GetValueOrDefault() });
                                 }
                             }
 
@@ -220,9 +224,9 @@ namespace PrivoLia.ViewModel
                             {
                                 for (int j = 0; j < setInfo.SetCount; j++)
                                 {
-                                    // TMPercent and RepCount must be filled in here; SetCount left
+                                    // An empty TMPercent or RepCount is stored as 0; SetCount left
                                     // empty makes the loop run zero times.
-                                    var set = new WELNOVO.Core.Model.Template.SetModel() { Percentage = setInfo.TMPercent.Value, Reps = setInfo.RepCount.Value };
+                                    var set = new WELNOVO.Core.Model.Template.SetModel() { Percentage = setInfo.TMPercent.GetValueOrDefault(), Reps = setInfo.RepCount.GetValueOrDefault() };
                                     if (setInfo.AMRAPType == AmrapType.AllSets)
                                     {
                                         set.IsAMRAP = true;
@@ -232,8 +236,8 @@ namespace PrivoLia.ViewModel
                                 }
 
                                 // Marks only the last set produced by this row, so two rows with 3
-                                // sets each can flag sets 3 and 6.
-                                if (setInfo.AMRAPType == AmrapType.LastSet)
+                                // sets each can flag sets 3 and 6; a row with no sets marks none.
+                                if (setInfo.AMRAPType == AmrapType.LastSet && setInfo.SetCount > 0)
                                 {
                                     setList1.Sets.Last().IsAMRAP = true;
                                 }

@@ -51,9 +51,10 @@ namespace PrivoLia.Views
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
                 // image1 only draws the empty outline underneath; image2 on top of it is the one
-                // that gets tapped and flipped.
+                // that gets tapped and flipped, and it starts as its item's IsChecked.
                 var image1 = new Image { Source = "checkbox_outline.png", VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Center, IsVisible = ShowCheckBox };
                 var image2 = new Image { Source = "checkbox_outline.png", VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Center, IsVisible = ShowCheckBox };
+                grid.BindingContextChanged += (s, e) => FlipChecked(image2, (grid.BindingContext as LessShittyListViewItem)?.IsChecked == true);
                 
                 var recognizer2 = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
                 recognizer2.Tapped += OnCheckTapped;

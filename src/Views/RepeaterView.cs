@@ -108,11 +108,16 @@ namespace PrivoLia.Views
 
         /// <summary>
         /// Removal runs before insertion, so a replace event drops the old row at OldStartingIndex
-        /// and then inserts at NewStartingIndex.
+        /// and then inserts at NewStartingIndex. A cleared collection (Reset) drops every row.
         /// </summary>
         void OnItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             bool requiresLayout = false;
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                this.Children.Clear();
+                requiresLayout = true;
+            }
             if (e.OldItems != null)
             {
                 this.Children.RemoveAt(e.OldStartingIndex);
@@ -137,6 +142,11 @@ namespace PrivoLia.Views
             }
             if (requiresLayout)
             {
+                // Rows shift on insert and removal, so the alternating color is laid anew by position.
+                if (!string.IsNullOrEmpty(AlternatingColor))
+                    for (var i = 0; i < Children.Count; i++)
+                        Children[i].BackgroundColor = i % 2 == 1 ? Color.FromHex(AlternatingColor) : Color.Default;
+
                 this.UpdateChildrenLayout();
 
                 this.InvalidateLayout();

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using PrivoLia.Helpers;
 using PrivoLia.Pages;
@@ -37,6 +38,9 @@ namespace PrivoLia.Tests
             Type(4, "210");
             Type(6, "abc");
             Assert.Contains("[10] \"Squat\"  TM:  [11] \"210\"", Screen);
+            Do("menu");
+            Do("back");
+            Assert.EndsWith("[12] \"Lat Pulldown\"\n", Screen);
 
             Tap("Save");
             Do("Go to My Workout");
@@ -96,8 +100,11 @@ namespace PrivoLia.Tests
             Do("4");
             Do("Thanks Bro!");
             Type(9, "8");
-            Type(21, "50");
-            Assert.Contains("[25] \"50\"  [26] \"\" (?)  10-15", Screen);
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a comma decimal separator
+            Type(21, "52.5");
+            CultureInfo.CurrentCulture = culture;
+            Assert.Contains("[25] \"52.5\"  [26] \"\" (?)  10-15", Screen);
             Type(22, "12");
             Do("Thanks Bro!");
             Type(24, "11");
@@ -178,7 +185,8 @@ namespace PrivoLia.Tests
             Type(22, "15");
             Do("Thanks Bro!");
             Tap("Save");
-            Do("wait 2");
+            for (int i = 0; i < 20 && Screen.Contains("<Saved!>"); i++)
+                Do("wait 0.5");
             Tap("View Last Workout");
             Assert.Equal("No historical MRS data was found for this lift.", Phone.PendingAlert.Message);
             Do("OK");

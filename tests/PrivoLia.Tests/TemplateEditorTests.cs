@@ -37,6 +37,10 @@ namespace PrivoLia.Tests
             Do("5");
             Do("toggle 2");
             Do("toggle 2");
+            Do("pick 6 1");
+            Do("back");
+            Do("7");
+            Type(3, "2");
             Do("back");
 
             Do("9");
@@ -54,6 +58,7 @@ namespace PrivoLia.Tests
             Assert.Equal(new[] { (80d, 5, false), (80d, 5, false), (80d, 5, true) }, squat[0].Sets.Select(s => (s.Percentage, s.Reps, s.IsAMRAP)));
             Assert.Equal(new[] { (85.5, 3, true), (85.5, 3, true) }, squat[1].Sets.Select(s => (s.Percentage, s.Reps, s.IsAMRAP)));
             Assert.Empty(day.Lifts[1].Weeks[0].Sets);
+            Assert.Equal(new[] { (0d, 0), (0d, 0) }, day.Lifts[2].Weeks[0].Sets.Select(s => (s.Percentage, s.Reps)));
             var tier3 = Assert.Single(day.Tier3Lifts);
             Assert.Equal(new[] { (10, 15), (10, 15), (10, 15) }, tier3.Weeks[0].Sets.Select(s => (s.MinReps, s.MaxReps)));
 
@@ -65,6 +70,21 @@ namespace PrivoLia.Tests
             Do("Go to My Workout");
             Assert.Contains("[2] 160 lbs (hold)  [3] \"\"  [4] 5  80%", Screen);
             Assert.Contains("Tier 3 Lift  (MRS)", Screen);
+        }
+
+        [Fact]
+        public void DeletingOneOfSevenDaysLetsADayBeAddedAgain()
+        {
+            Start();
+            CycleTool("Template Editor");
+            Type(1, "My Plan");
+            Tap("Create Template");
+            for (int i = 1; i < 7; i++)
+                Tap("Add Day");
+            Assert.DoesNotContain("<Add Day>", Screen);
+            Tap("x");
+            Do("Delete");
+            Assert.Contains("<Add Day>", Screen);
         }
 
         [Theory]

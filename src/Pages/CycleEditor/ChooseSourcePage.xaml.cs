@@ -109,9 +109,9 @@ namespace PrivoLia.Pages.CycleEditor
                 var data = (List<LessShittyListViewItem>)listItem.Context;
                 sourcesPage.SetList(data);
                 
-                // The group kind is inferred from its first entry; an empty list falls to the
-                // completed-cycle wording.
-                if(data.FirstOrDefault()?.Context is TemplateModel)
+                // The group kind is inferred from its first entry; an empty list is the Templates
+                // group, since Completed Cycles is only listed when it has entries.
+                if(!(data.FirstOrDefault()?.Context is CycleModel))
                 {
                     sourcesPage.Title = "Choose a Template";
                     sourcesPage.SetMessage("Choose the WELNOVO Template to start a Cycle of:");
