@@ -1,9 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms;
 
 using PrivoLia.Helpers;
-using Xamarin.Forms.Xaml;
 using PrivoLia.ViewModel;
 
 namespace PrivoLia.Pages
