@@ -47,11 +47,11 @@ namespace PrivoLia.Views
         /// <Summary>
         /// Background color for every second item, as a hex string
         /// </Summary>
-        public static readonly BindableProperty ShowCheckBoxProperty = BindableProperty.Create<RepeaterView, string>(p => p.AlternatingColor, default(string), BindingMode.OneWay);
+        public static readonly BindableProperty AlternatingColorProperty = BindableProperty.Create<RepeaterView, string>(p => p.AlternatingColor, default(string), BindingMode.OneWay);
         public string AlternatingColor
         {
-            get { return (string)GetValue(ShowCheckBoxProperty); }
-            set { SetValue(ShowCheckBoxProperty, value); }
+            get { return (string)GetValue(AlternatingColorProperty); }
+            set { SetValue(AlternatingColorProperty, value); }
         }
 
         static void ItemsChanged(BindableObject bindable, IEnumerable oldValue, IEnumerable newValue)
