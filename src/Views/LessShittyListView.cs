@@ -50,26 +50,26 @@ namespace PrivoLia.Views
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = (ShowCheckBox) ? GridLength.Auto : (GridLength)0 });
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
-                // image1 only draws the empty outline underneath; image2 on top of it is the one
-                // that gets tapped and flipped, and it starts as its item's IsChecked.
-                var image1 = new Image { Source = "checkbox_outline.png", VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Center, IsVisible = ShowCheckBox };
-                var image2 = new Image { Source = "checkbox_outline.png", VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Center, IsVisible = ShowCheckBox };
-                grid.BindingContextChanged += (s, e) => FlipChecked(image2, (grid.BindingContext as LessShittyListViewItem)?.IsChecked == true);
+                // outlineImage only draws the empty outline underneath; checkImage on top of it is the
+                // one that gets tapped and flipped, and it starts as its item's IsChecked.
+                var outlineImage = new Image { Source = "checkbox_outline.png", VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Center, IsVisible = ShowCheckBox };
+                var checkImage = new Image { Source = "checkbox_outline.png", VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Center, IsVisible = ShowCheckBox };
+                grid.BindingContextChanged += (s, e) => FlipChecked(checkImage, (grid.BindingContext as LessShittyListViewItem)?.IsChecked == true);
                 
-                var recognizer2 = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-                recognizer2.Tapped += OnCheckTapped;
-                image2.GestureRecognizers.Add(recognizer2);
+                var checkTapRecognizer = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
+                checkTapRecognizer.Tapped += OnCheckTapped;
+                checkImage.GestureRecognizers.Add(checkTapRecognizer);
 
-                // The background box carries image2 as its binding context so that a tap anywhere
-                // on the row can be handed on to the checkbox handler.
-                var backBox = new BoxView { BackgroundColor = this.BackgroundColor, BindingContext = image2 };
+                // The background box carries checkImage as its binding context so that a tap
+                // anywhere on the row can be handed on to the checkbox handler.
+                var backBox = new BoxView { BackgroundColor = this.BackgroundColor, BindingContext = checkImage };
 
-                var recognizer = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-                recognizer.Tapped += OnBoxTapped;
-                backBox.GestureRecognizers.Add(recognizer);
+                var boxTapRecognizer = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
+                boxTapRecognizer.Tapped += OnBoxTapped;
+                backBox.GestureRecognizers.Add(boxTapRecognizer);
 
-                var recognizer3 = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-                recognizer3.Tapped += async (sender, e) =>
+                var flashTapRecognizer = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
+                flashTapRecognizer.Tapped += async (sender, e) =>
                 {
                     // Expects every row's binding context to be a LessShittyListViewItem; any
                     // other type makes this cast throw.
@@ -89,27 +89,27 @@ namespace PrivoLia.Views
                 };
                 // The same flash recognizer sits on both the box and the checkbox, so a tap on
                 // either one flashes the row.
-                backBox.GestureRecognizers.Add(recognizer3);
-                image2.GestureRecognizers.Add(recognizer3);
+                backBox.GestureRecognizers.Add(flashTapRecognizer);
+                checkImage.GestureRecognizers.Add(flashTapRecognizer);
 
                 var stack = new StackLayout { Orientation = StackOrientation.Vertical, HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand };
 
-                var label1 = new Label { TextColor = AppSettings.PrettyBlueColor, FontSize = UISettings.LabelMedium, HorizontalOptions = LayoutOptions.Fill };
-                label1.SetBinding(Label.TextProperty, "Text");
+                var textLabel = new Label { TextColor = AppSettings.PrettyBlueColor, FontSize = UISettings.LabelMedium, HorizontalOptions = LayoutOptions.Fill };
+                textLabel.SetBinding(Label.TextProperty, "Text");
 
-                var label2 = new Label { TextColor = Color.White, FontSize = UISettings.LabelSmall, HorizontalOptions = LayoutOptions.Fill };
-                label2.SetBinding(Label.TextProperty, "Detail");
-                label2.SetBinding(Label.IsVisibleProperty, "Detail", converter: new TextToVisibilityConverter());
+                var detailLabel = new Label { TextColor = Color.White, FontSize = UISettings.LabelSmall, HorizontalOptions = LayoutOptions.Fill };
+                detailLabel.SetBinding(Label.TextProperty, "Detail");
+                detailLabel.SetBinding(Label.IsVisibleProperty, "Detail", converter: new TextToVisibilityConverter());
 
-                stack.Children.Add(label1);
-                stack.Children.Add(label2);
+                stack.Children.Add(textLabel);
+                stack.Children.Add(detailLabel);
 
                 grid.Children.Add(backBox, 0, 0);
                 // The box spans both columns, which makes the whole row, the title area included,
                 // respond to taps.
                 Grid.SetColumnSpan(backBox, 2);
-                grid.Children.Add(image1, 0, 0);
-                grid.Children.Add(image2, 0, 0);
+                grid.Children.Add(outlineImage, 0, 0);
+                grid.Children.Add(checkImage, 0, 0);
                 grid.Children.Add(stack, 1, 0);
 
                 if (ShowRightChevron)
@@ -128,7 +128,7 @@ namespace PrivoLia.Views
                     if (bindingContext.IsAll)
                         return;
 
-                    FlipChecked(image2, value);
+                    FlipChecked(checkImage, value);
                     bindingContext.IsChecked = value;
                 };
 
