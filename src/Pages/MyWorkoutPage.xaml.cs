@@ -310,11 +310,11 @@ namespace PrivoLia.Pages
                 ViewModel.CurrentWorkout = workout;
             };
 
-            var notTapGestureReconizer = new TapGestureRecognizer
+            var completeTapGestureRecognizer = new TapGestureRecognizer
             {
                 NumberOfTapsRequired = 1
             };
-            notTapGestureReconizer.Tapped += (s, a) =>
+            completeTapGestureRecognizer.Tapped += (s, a) =>
             {
                 // This is only reachable when the missed days ran past the plan's end. Closing the
                 // cycle stamps today as its last day and saves before showing the finished screen.
@@ -332,7 +332,7 @@ namespace PrivoLia.Pages
             if (actualToday.Item1 >= 0)
                 skipLabel.GestureRecognizers.Add(skipTapGestureRecognizer);
             else
-                skipLabel.GestureRecognizers.Add(notTapGestureReconizer);
+                skipLabel.GestureRecognizers.Add(completeTapGestureRecognizer);
 
             var descStack = new StackLayout { Orientation = StackOrientation.Vertical, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, Spacing = 25 };
             descStack.Children.Add(missedWorkoutsLabel);
@@ -390,7 +390,7 @@ namespace PrivoLia.Pages
             stack.Children.Add(restDayLabel);
             stack.Children.Add(skipLabel);
 
-            svWorkout.Content = stack;;
+            svWorkout.Content = stack;
 
             // Keep the save button shutdown
             SaveButton.IsVisible = false;
@@ -439,7 +439,7 @@ namespace PrivoLia.Pages
             stack.Children.Add(restDayLabel);
             stack.Children.Add(skipLabel);
 
-            svWorkout.Content = stack; ;
+            svWorkout.Content = stack;
 
             // Keep the save button shutdown
             SaveButton.IsVisible = false;
@@ -474,7 +474,7 @@ namespace PrivoLia.Pages
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 
-            int starterCol = 1;
+            int weightCol = 1;
             int repsCol = 3;
             int goalCol = 5;
             int percentCol = 7;
@@ -615,8 +615,8 @@ namespace PrivoLia.Pages
                 spacerBox.GestureRecognizers.Add(starterTapGR);
 
 
-                grid.Children.Add(weightLabel, starterCol, rowNum + 1);
-                grid.Children.Add(weightEntry, starterCol, rowNum + 1);
+                grid.Children.Add(weightLabel, weightCol, rowNum + 1);
+                grid.Children.Add(weightEntry, weightCol, rowNum + 1);
                 grid.Children.Add(repEntry, repsCol, rowNum + 1);
                 grid.Children.Add(spacerBox, goalCol, rowNum + 1);
                 grid.Children.Add(starterLabel, goalCol, rowNum + 1);
@@ -634,7 +634,7 @@ namespace PrivoLia.Pages
             Label goalHeader = new Label { FontSize = labelMedium, FontAttributes = FontAttributes.Bold, Text = "Goal", HorizontalOptions = LayoutOptions.Start };
             Label percentHeader = new Label { FontSize = labelMedium, FontAttributes = FontAttributes.Bold, Text = "% of TM", HorizontalOptions = LayoutOptions.End };
 
-            grid.Children.Add(weightHeader, starterCol, 0);
+            grid.Children.Add(weightHeader, weightCol, 0);
             grid.Children.Add(repHeader, repsCol, 0);
             grid.Children.Add(goalHeader, goalCol, 0);
             grid.Children.Add(percentHeader, percentCol, 0);
@@ -843,7 +843,6 @@ namespace PrivoLia.Pages
             var weightLabel = (Label)sender;
 
             var set = (SetHistoryModel)weightLabel.BindingContext;
-            var lift = (LiftHistoryModel)((Grid)weightLabel.Parent).BindingContext;
 
             // Plates are worked out from the set's current weight, so an edited weight is
             // reflected.
@@ -987,7 +986,7 @@ namespace PrivoLia.Pages
                 foreach (var set in t3.Sets)
                 {
                     last.AppendLine($"{set.Weight} x {set.Reps}");
-                };
+                }
 
                 Globals.CycleManager.SetLastT3Workout(t3.Name, last.ToString());
             }
