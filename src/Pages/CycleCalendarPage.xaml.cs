@@ -125,12 +125,12 @@ namespace PrivoLia.Pages {
 				// projected date matches the same day.
 				if (historyDict.ContainsKey(calCurDate)) {
 					var data = historyDict[calCurDate];
-					currDateBox.BindingContext = new Tuple<int, int>(data.Item1, data.Item2);
-					currDateBox.BackgroundColor = Color.FromHex("#32CD32"); //Green
+					currDateBox.BindingContext = data;
+					currDateBox.BackgroundColor = AppSettings.PrettyGreenColor; //Green
 				}
 				else if (unCompletedDict.ContainsKey(calCurDate)) {
 					var data = unCompletedDict[calCurDate];
-					currDateBox.BindingContext = new Tuple<int, int>(data.Item1, data.Item2);
+					currDateBox.BindingContext = data;
 					// Uncompleted slots dated today or later keep the default blue.
 					if (calCurDate < DateTime.Today) {
 						currDateBox.BackgroundColor = Color.FromRgb(255, 105, 105); //#FF6969 => In The Past; 
@@ -318,7 +318,7 @@ namespace PrivoLia.Pages {
 				liftStack.Children.Add(new Label {Text = lift.Name, TextColor = tierColor});
 				// The first set's RepInfo stands for the whole lift, and the set count comes from
 				// the full list.
-				var mrs = lift.Sets.First() as Tier3SetHistoryModel;
+				var mrs = lift.Sets.First();
 				liftStack.Children.Add(new Label {Text = string.Format("{0} MRS @ {1} Reps", lift.Sets.Count, mrs.RepInfo)});
 				layouts.Add(new LiftLayout {
 					Stack = liftStack,

@@ -239,8 +239,8 @@ namespace PrivoLia.Pages
                             stack.Children.Add(grid);
                         }
 
-                        var lift_layout = new LiftLayout() { Stack = stack, Tier = lift.TierNumber, Order = liftModel.Order };
-                        liftLayouts.Add(lift_layout);
+                        var liftLayout = new LiftLayout() { Stack = stack, Tier = lift.TierNumber, Order = liftModel.Order };
+                        liftLayouts.Add(liftLayout);
                     }
                 }
 
@@ -265,8 +265,8 @@ namespace PrivoLia.Pages
                         };
 
                         stack.Children.Add(nameEntry);
-                        var lift_layout = new LiftLayout() { Stack = stack, Tier = lift.TierNumber, Order = liftModel.Order };
-                        liftLayouts.Add(lift_layout);
+                        var liftLayout = new LiftLayout() { Stack = stack, Tier = lift.TierNumber, Order = liftModel.Order };
+                        liftLayouts.Add(liftLayout);
                     }
                 }
 

@@ -93,7 +93,7 @@ namespace PrivoLia.Pages.CycleEditor
             //take to the editor, opened with the cycle we just selected
             if (listItem.Context is CycleModel)
             {
-                var cycleEditor = (CycleEditorPage)Activator.CreateInstance(typeof(CycleEditorPage));
+                var cycleEditor = new CycleEditorPage();
                 // The active cycle is passed by reference, so the editor works on the live object
                 // rather than a copy.
                 cycleEditor.ViewModel.EditingCycle = (CycleModel)listItem.Context;
@@ -104,7 +104,7 @@ namespace PrivoLia.Pages.CycleEditor
             //   so we can choose the specific source.
             else
             {
-                var sourcesPage = (CycleSourcesPage)Activator.CreateInstance(typeof(CycleSourcesPage));
+                var sourcesPage = new CycleSourcesPage();
 
                 var data = (List<LessShittyListViewItem>)listItem.Context;
                 sourcesPage.SetList(data);

@@ -63,7 +63,7 @@ namespace PrivoLia.Pages.CycleEditor
             }
 
 			//init the editor
-			var cycleEditor = (CycleEditorPage)Activator.CreateInstance(typeof(CycleEditorPage));
+			var cycleEditor = new CycleEditorPage();
 			cycleEditor.ViewModel.EditingCycle = passedModel;
 
 			//and away we go, to the editor!
