@@ -55,13 +55,13 @@ namespace PrivoLia.Pages
             ToolsList.ItemsSource = itemSource;
             // Subscribed once, from the constructor; calling SetList again would attach a
             // duplicate handler and push two pages per tap.
-            ToolsList.ItemTapped += AnalysisOptionsList_ItemTapped;
+            ToolsList.ItemTapped += ToolsList_ItemTapped;
         }
 
         /// <summary>
         /// The second argument is the tapped item's binding context, not an event args object.
         /// </summary>
-        private async void AnalysisOptionsList_ItemTapped(object sender, object BindingContext)
+        private async void ToolsList_ItemTapped(object sender, object BindingContext)
         {
             var item = (TargetPageListItem)BindingContext;
             if (item.TargetPage == null) return;

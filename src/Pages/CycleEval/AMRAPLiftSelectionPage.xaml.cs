@@ -24,9 +24,9 @@ namespace PrivoLia.Pages.CycleEval
 		{
 			this.InitializeComponent();
 			SelectionList.ItemTapped += SelectionList_ItemTapped;
-			this.BindingContextChanged += GenericLiftListPage_BindingContextChanged;
+			this.BindingContextChanged += AMRAPLiftSelectionPage_BindingContextChanged;
 		}
-		private void GenericLiftListPage_BindingContextChanged(object sender, System.EventArgs e)
+		private void AMRAPLiftSelectionPage_BindingContextChanged(object sender, System.EventArgs e)
 		{
 			var liftList = BindingContext as List<LiftSummaryViewModel>;
 			// Any other binding context leaves the list untouched.
@@ -46,7 +46,7 @@ namespace PrivoLia.Pages.CycleEval
 		private async void SelectionList_ItemTapped(object sender, object BindingContext)
 		{
 			var item = (LiftItem)BindingContext;
-			var graphPage = new CycleEval_AMRAPs();
+			var setsPage = new CycleEval_AMRAPs();
 			if (GroupBySwitch.IsToggled)
 			{
 				// Reassigns the shared summary's Sets, so the chosen order persists on that lift
@@ -57,9 +57,9 @@ namespace PrivoLia.Pages.CycleEval
 			{
 				item.PageBindingContext.Sets = item.PageBindingContext.Sets.OrderBy(s => s.Date).ToList();
 			}
-			graphPage.BindingContext = item.PageBindingContext;
-			graphPage.Title = item.Text;
-			await Navigation.PushAsync(graphPage);
+			setsPage.BindingContext = item.PageBindingContext;
+			setsPage.Title = item.Text;
+			await Navigation.PushAsync(setsPage);
 		}
 	}
 }

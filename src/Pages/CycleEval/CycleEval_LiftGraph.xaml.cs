@@ -138,8 +138,8 @@ namespace PrivoLia.Pages.CycleEval
                 {
                     // Each stored one-rep estimate is converted to the chosen rep count; the X
                     // value (date) is kept.
-                    var est1RM = WELNOVOMethod.Helpers.WeightMath.EstimatedMaxByReps(datapoint.YValue, _repMaxSelection);
-                    var newDatapoint = new ChartDataPoint(datapoint.XValue, est1RM);
+                    var estRepMax = WELNOVOMethod.Helpers.WeightMath.EstimatedMaxByReps(datapoint.YValue, _repMaxSelection);
+                    var newDatapoint = new ChartDataPoint(datapoint.XValue, estRepMax);
                     datapoints.Add(newDatapoint);
                 }
             }

@@ -29,12 +29,12 @@ namespace PrivoLia.Pages.CycleEval
 			if (_liftChoices.Count > 0) return;
 			// The binding context must be a dictionary keyed by lift name and must be set before
 			// the page first appears.
-			Dictionary<string, List<VolumeSummaryViewModel>> oneRMs = (Dictionary<string, List<VolumeSummaryViewModel>>)BindingContext;
+			Dictionary<string, List<VolumeSummaryViewModel>> volumesByLift = (Dictionary<string, List<VolumeSummaryViewModel>>)BindingContext;
 			// The "All" row is first and is never charted itself.
 			_liftChoices.Add(new LiftSelectionItem { Text = "All", IsAll = true });
-			foreach (string key in oneRMs.Keys.OrderBy(k => k))
+			foreach (string key in volumesByLift.Keys.OrderBy(k => k))
 			{
-				List<VolumeSummaryViewModel> setSummary = oneRMs[key].OrderBy(v => v.Date).ToList();
+				List<VolumeSummaryViewModel> setSummary = volumesByLift[key].OrderBy(v => v.Date).ToList();
 				// Points are sorted by date so each line runs left to right.
 				List<ChartDataPoint> results = setSummary.Select(v => new ChartDataPoint(v.Date, v.TotalVolume)).ToList();
 				LessShittyListViewItem item = new LessShittyListViewItem
