@@ -180,7 +180,7 @@ namespace PrivoLia.ViewModel
 
             foreach (var day in this.Days)
             {
-                WELNOVO.Core.Model.Template.DayModel day1 = new WELNOVO.Core.Model.Template.DayModel();
+                var dayModel = new WELNOVO.Core.Model.Template.DayModel();
 
                 for (int i = 0; i < day.Lifts.Count; i++)
                 {
@@ -190,35 +190,35 @@ namespace PrivoLia.ViewModel
                     // AMRAP flag.
                     if (lift.IsMRS) //Lift is an Tier3LiftModel
                     {
-                        Tier3LiftModel lift1 = new WELNOVO.Core.Model.Template.Tier3.Tier3LiftModel()
+                        var liftModel = new Tier3LiftModel()
                         { LiftName = lift.LiftName, Order = i, TierNumber = lift.Tier };
 
                         foreach (var week in lift.Weeks)
                         {
-                            var setList1 = new Tier3SetListModel();
+                            var setListModel = new Tier3SetListModel();
 
                             foreach (var setInfo in week.SetInfo)
                             {
                                 for (int j = 0; j < setInfo.SetCount; j++)
                                 {
                                     // An empty RepCount or MaxRepCount is stored as 0.
-                                    setList1.Sets.Add(new Tier3SetModel() { MinReps = setInfo.RepCount.GetValueOrDefault(), MaxReps = setInfo.MaxRepCount.GetValueOrDefault() });
+                                    setListModel.Sets.Add(new Tier3SetModel() { MinReps = setInfo.RepCount.GetValueOrDefault(), MaxReps = setInfo.MaxRepCount.GetValueOrDefault() });
                                 }
                             }
 
-                            lift1.Weeks.Add(setList1);
+                            liftModel.Weeks.Add(setListModel);
                         }
 
-                        day1.Tier3Lifts.Add(lift1);
+                        dayModel.Tier3Lifts.Add(liftModel);
                     }
                     else //Lift is a normal LiftModel
                     {
-                        WELNOVO.Core.Model.Template.LiftModel lift1 = new WELNOVO.Core.Model.Template.LiftModel()
+                        var liftModel = new WELNOVO.Core.Model.Template.LiftModel()
                         { LiftName = lift.LiftName, Order = i, TierNumber = lift.Tier };
 
                         foreach (var week in lift.Weeks)
                         {
-                            var setList1 = new WELNOVO.Core.Model.Template.SetListModel();
+                            var setListModel = new WELNOVO.Core.Model.Template.SetListModel();
 
                             foreach (var setInfo in week.SetInfo)
                             {
@@ -232,25 +232,25 @@ namespace PrivoLia.ViewModel
                                         set.IsAMRAP = true;
                                     }
 
-                                    setList1.Sets.Add(set);
+                                    setListModel.Sets.Add(set);
                                 }
 
                                 // Marks only the last set produced by this row, so two rows with 3
                                 // sets each can flag sets 3 and 6; a row with no sets marks none.
                                 if (setInfo.AMRAPType == AmrapType.LastSet && setInfo.SetCount > 0)
                                 {
-                                    setList1.Sets.Last().IsAMRAP = true;
+                                    setListModel.Sets.Last().IsAMRAP = true;
                                 }
                             }
 
-                            lift1.Weeks.Add(setList1);
+                            liftModel.Weeks.Add(setListModel);
                         }
 
-                        day1.Lifts.Add(lift1);
+                        dayModel.Lifts.Add(liftModel);
                     }
                 }
 
-                template.Days.Add(day1);
+                template.Days.Add(dayModel);
             }
 
             return template;

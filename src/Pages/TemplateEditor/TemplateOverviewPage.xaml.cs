@@ -17,13 +17,13 @@ namespace PrivoLia.Pages.TemplateEditor
         {
             // The tapped Edit label sits in LiftRepeaterTemplate, so its BindingContext is the
             // lift view model.
-            var tmpLiftVM = ((sender as Label).BindingContext as TemplateLiftViewModel);
-            var tlp = new TemplateLiftPage();
+            var liftViewModel = ((sender as Label).BindingContext as TemplateLiftViewModel);
+            var liftPage = new TemplateLiftPage();
             // Day 2 with lift "Squat" gives the title "Day 2: Squat".
-            tlp.Title = $"Day {tmpLiftVM.Day}: {tmpLiftVM.LiftName}";
-            tlp.BindingContext = tmpLiftVM;
+            liftPage.Title = $"Day {liftViewModel.Day}: {liftViewModel.LiftName}";
+            liftPage.BindingContext = liftViewModel;
 
-            await Navigation.PushAsync(tlp);
+            await Navigation.PushAsync(liftPage);
         }
 
         public async void OnDeleteDayTapped(object sender, System.EventArgs e)
@@ -40,10 +40,10 @@ namespace PrivoLia.Pages.TemplateEditor
 
         public async void OnSaveClicked (object sender, System.EventArgs e)
         {
-            var tmp = ViewModel.ConstructTemplate();
+            var template = ViewModel.ConstructTemplate();
 
             //save and make alert
-            Globals.DataManager.SaveTemplate(tmp);
+            Globals.DataManager.SaveTemplate(template);
 
             await DisplayAlert ("Saved!", "Save successful!", "OK");
         }
