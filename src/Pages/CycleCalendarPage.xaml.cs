@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WELNOVO.Core.Model.Cycle;
 using WELNOVO.Core.Model.WorkoutHistory;
-using WELNOVO.Core.Model.WorkoutHistory.Tier3;
 using PrivoLia.Helpers;
 using PrivoLia.Pages.Menu;
 using Xamarin.Forms;
