@@ -157,15 +157,15 @@ namespace PrivoLia.Pages
                 .ToList();
 
             var sb = new StringBuilder();
-            foreach (var item in history)
+            foreach (var workout in history)
             {
-                foreach (var i in item.Lifts)
+                foreach (var lift in workout.Lifts)
                 {
                     // Each row is Date,LiftName,Weight,Reps, e.g. one lift with 3 sets yields 3
                     // rows sharing the same date and name. Values are not quoted, so a comma in a
                     // name shifts the columns.
-                    var data = string.Join(",", item.Date, i.Name);
-                    foreach (var set in i.Sets)
+                    var data = string.Join(",", workout.Date, lift.Name);
+                    foreach (var set in lift.Sets)
                     {
                         var setData = string.Join(",", set.Weight, set.Reps);
                         var ser = string.Join(",", new[] { data, setData });
@@ -174,10 +174,10 @@ namespace PrivoLia.Pages
                 }
 
                 // Tier 3 lifts follow the main lifts for the same workout, in the same row format.
-                foreach (var i in item.Tier3Lifts)
+                foreach (var lift in workout.Tier3Lifts)
                 {
-                    var data = string.Join(",", item.Date, i.Name);
-                    foreach (var set in i.Sets)
+                    var data = string.Join(",", workout.Date, lift.Name);
+                    foreach (var set in lift.Sets)
                     {
                         var setData = string.Join(",", set.Weight, set.Reps);
                         var ser = string.Join(",", new[] { data, setData });

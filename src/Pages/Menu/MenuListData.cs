@@ -74,15 +74,15 @@ namespace PrivoLia.Pages.Menu
             }
 
 
-            var workout = (MyWorkoutPage)GetPage(MyWorkoutItem);
+            var workoutPage = (MyWorkoutPage)GetPage(MyWorkoutItem);
             // A cached page built for another cycle (or with no workout loaded yet) is dropped and
             // rebuilt, so the page always shows the active cycle.
-            if (workout.ViewModel?.CurrentWorkout?.CycleId != AppSettings.ActiveCycle.Id)
+            if (workoutPage.ViewModel?.CurrentWorkout?.CycleId != AppSettings.ActiveCycle.Id)
             {
                 persistedPages.Remove(typeof(MyWorkoutPage));
                 return GetPage(MyWorkoutItem);
             }
-            return workout;
+            return workoutPage;
         }
 
 		Page GetPage(MenuItem item)
